@@ -200,13 +200,16 @@ namespace ToolRevise_Addin
 
         public void GetCurrentDoc()
         {
-            try
+            if (iSmApp == null)
             {
-                iSmApp = Marshal.GetActiveObject("SurfMill.Application") as SurfMill9.ISurfMill;
-            }
-            catch
-            {
-                iSmApp = (SurfMill9.ISurfMill)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("8AB3CC5D-E5E3-41E2-960D-C154D291E86A")));
+                try
+                {
+                    iSmApp = Marshal.GetActiveObject("SurfMill.Application") as SurfMill9.ISurfMill;
+                }
+                catch
+                {
+                    iSmApp = (SurfMill9.ISurfMill)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("8AB3CC5D-E5E3-41E2-960D-C154D291E86A")));
+                }
             }
             if (iSmApp == null)
             {
