@@ -117,7 +117,7 @@ namespace SfPlugOpen
 
         public int AddCommandItem(string name, int position, string hint, string tooltip, int imageIndex, string callback, string enableMethod, int userId, int itemType, int width)
         {
-            Items.Add(new AddinCmdItem { Name = name, Tooltip = tooltip, Callback = callback, CommandId = Id * 1000 + Items.Count });
+            Items.Add(new AddinCmdItem { Name = name, Callback = callback, CommandId = Id * 1000 + Items.Count });
             return Items.Count - 1;
         }
 
@@ -130,7 +130,6 @@ namespace SfPlugOpen
     public class AddinCmdItem
     {
         public string Name;
-        public string Tooltip;
         public string Callback;
         public int CommandId;
     }

@@ -46,23 +46,14 @@ namespace ToolRevise_Addin
         }
 
         [Fact]
-        public void AToolTheLibraryLacksGivesTheFallbackOfItsType()
+        public void AToolTheLibraryLacksGivesTheFallbackAndAHolderItLacksKeepsTheToolOffTheToolList()
         {
-            string nc = Host.Nc("1 球头 9.99 30 BT30-ER16M-70S");
+            string nc = Host.Nc("1 球头 9.99 30 BT30-ER16M-70S", "2 平底 6.00 25 BT40-NONE");
             var doc = new ModelDoc(nc);
             Host.Press(Host.OpenNavPage(doc), nc);
-            Assert.Equal(new[] { "1 [球头]JD-2.00 30 BT30-ER16M-70S" }, PathTools(doc));
+            Assert.Equal(new[] { "1 [球头]JD-2.00 30 BT30-ER16M-70S", "2 [平底]JD-6.00 25 " }, PathTools(doc));
             Assert.Contains(doc.PathModel.Paths[0].Tool, doc.PathModel.Tools);
-        }
-
-        [Fact]
-        public void AHolderTheLibraryLacksKeepsTheToolOffTheToolList()
-        {
-            string nc = Host.Nc("1 平底 6.00 25 BT40-NONE");
-            var doc = new ModelDoc(nc);
-            Host.Press(Host.OpenNavPage(doc), nc);
-            Assert.Equal(new[] { "1 [平底]JD-6.00 25 " }, PathTools(doc));
-            Assert.DoesNotContain(doc.PathModel.Paths[0].Tool, doc.PathModel.Tools);
+            Assert.DoesNotContain(doc.PathModel.Paths[1].Tool, doc.PathModel.Tools);
         }
 
         [Fact]
