@@ -25,7 +25,7 @@ namespace ToolRevise_Addin
         {
             iSmApp = smApp;
             iModelDoc = iSmApp.GetActiveDocument();
-            iSelectionMgr = iModelDoc.GetISelectionManager();
+            iSelectionMgr = iModelDoc?.GetISelectionManager();
             string title = null;
             string tooltip = null;
             SMTools.BitmapHandler bitmap = null;
@@ -226,6 +226,11 @@ namespace ToolRevise_Addin
                     System.Windows.Forms.MessageBox.Show("获取当前文档失败，请先打开文档" + e.Message);
                 }
             }
+            if (iModelDoc == null)
+            {
+                System.Windows.Forms.MessageBox.Show("获取当前文档失败，请先打开文档");
+                return;
+            }
 
             IMachine mach = null;
             iPathMdl = iModelDoc.GetPathModel();
@@ -302,6 +307,10 @@ namespace ToolRevise_Addin
                     if (dIag.ShowDialog() == DialogResult.OK)
                     {
                         fileName = dIag.FileName;
+                    }
+                    else
+                    {
+                        return new object[0];
                     }
                     string FileExt = System.IO.Path.GetExtension(fileName);
                     FileExt = FileExt.ToLower();

@@ -57,12 +57,17 @@ namespace ToolRevise_Addin
         }
 
         [Fact]
-        public void ADocumentWithNoPathsShowsNoDialogAndChangesNothing()
+        public void NoPathsNoDocumentOrACancelledDialogChangeNothing()
         {
             var doc = new ModelDoc();
             Assert.Equal(0, Host.Press(Host.OpenNavPage(doc)));
             Assert.Empty(doc.PathModel.Tools);
             Assert.Empty(doc.PathModel.Geometries);
+            Assert.Equal(0, Host.Press(Host.OpenNavPage(null)));
+            var sample = new ModelDoc(Host.Sample);
+            Assert.Equal(1, Host.Press(Host.OpenNavPage(sample)));
+            Assert.Equal(new[] { 1, 2, 3 }, sample.PathModel.Tools.Select(t => t.OutID));
+            Assert.Empty(sample.PathModel.Geometries);
         }
 
         [Fact]
