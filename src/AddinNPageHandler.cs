@@ -186,7 +186,7 @@ namespace ToolRevise_Addin
 
 
         }
-        public void GGG()
+        public void AddFlatToolToFirstPath()
         {
             object[] pathcombs = iPathMdl.EnumAllToolPath() as object[];
 

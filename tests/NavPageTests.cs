@@ -71,13 +71,13 @@ namespace ToolRevise_Addin
         }
 
         [Fact]
-        public void GGGPutsTheFlatToolOnTheFirstPath()
+        public void AddFlatToolToFirstPathTakesItFromTheLibrary()
         {
             var doc = new ModelDoc(Host.Sample);
             var handler = new AddinNPageHandler();
             handler.CreateNavPage(Host.Start(doc, new SmAddin()));
             handler.GetCurrentDoc();
-            handler.GGG();
+            handler.AddFlatToolToFirstPath();
             Assert.Equal("[平底]JD-2.00", ((Tool)doc.PathModel.Paths[0].Tool).Name);
         }
 
