@@ -6,13 +6,13 @@ namespace ToolRevise_Addin
     {
         private void AttachSurfMillEvents()
         {
-            smEvent.DestroyNotify += new SurfMillNotifyHandler(OnSurfmillDestroy);
+            smEvent.DestroyNotify += new SurfMillNotifyHandler(OnSurfMillDestroy);
             smEvent.NewDocumentNotify += new SurfMillNotifyHandler(OnNewDocument);
         }
 
-        private void DetachSurfmillEvents()
+        private void DetachSurfMillEvents()
         {
-            smEvent.DestroyNotify -= new SurfMillNotifyHandler(OnSurfmillDestroy);
+            smEvent.DestroyNotify -= new SurfMillNotifyHandler(OnSurfMillDestroy);
             smEvent.NewDocumentNotify -= new SurfMillNotifyHandler(OnNewDocument);
         }
     }

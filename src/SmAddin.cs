@@ -172,11 +172,11 @@ namespace ToolRevise_Addin
 
         public bool DetachEvents()
         {
-            DetachSurfmillEvents();
+            DetachSurfMillEvents();
             return true;
         }
 
-        public static int OnSurfmillDestroy()
+        public static int OnSurfMillDestroy()
         {
             return 0;
         }
