@@ -303,10 +303,10 @@ namespace ToolRevise_Addin
                 string fileName = null;
                 while (true)
                 {
-                    OpenFileDialog dIag = new OpenFileDialog();
-                    if (dIag.ShowDialog() == DialogResult.OK)
+                    OpenFileDialog dialog = new OpenFileDialog();
+                    if (dialog.ShowDialog() == DialogResult.OK)
                     {
-                        fileName = dIag.FileName;
+                        fileName = dialog.FileName;
                     }
                     else
                     {
