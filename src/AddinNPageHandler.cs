@@ -79,7 +79,7 @@ namespace ToolRevise_Addin
                                 
                             }
 
-                            object[] pathcombs = iPathMdl.EnumAllToolPath() as object[];
+                            object[] pathcombs = iPathMdl.EnumAllToolPath();
 
                             if (toolMessage[toolMessage.Length - 1] != null && toolMessage[toolMessage.Length - 1].GetType() == typeof(string[]))
                             {
@@ -188,7 +188,7 @@ namespace ToolRevise_Addin
         }
         public void AddFlatToolToFirstPath()
         {
-            object[] pathcombs = iPathMdl.EnumAllToolPath() as object[];
+            object[] pathcombs = iPathMdl.EnumAllToolPath();
 
             IPathComb pathcomb = pathcombs[0] as IPathComb;
 
@@ -290,7 +290,7 @@ namespace ToolRevise_Addin
         }
         public object[] GetToolMessage()
         {
-            object[] pathcombs = iPathMdl.EnumAllToolPath() as object[];
+            object[] pathcombs = iPathMdl.EnumAllToolPath();
 
             object[] toolmessage = new object[pathcombs.Length];
 
