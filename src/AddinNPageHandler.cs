@@ -28,7 +28,6 @@ namespace ToolRevise_Addin
             iSelectionMgr = iModelDoc?.GetISelectionManager();
             string title = null;
             string tooltip = null;
-            SMTools.BitmapHandler bitmap = null;
             title = "title";
             int optionFlags = -1;
             int panelOrientation = 3;
@@ -232,9 +231,8 @@ namespace ToolRevise_Addin
                 return;
             }
 
-            IMachine mach = null;
             iPathMdl = iModelDoc.GetPathModel();
-            mach = iPathMdl.SetMachineMdl("JDCarver600");
+            iPathMdl.SetMachineMdl("JDCarver600");
             iSmApp.UpdatePathTree();
         }
         /// <summary>
