@@ -86,7 +86,7 @@ namespace ToolRevise_Addin
                                 {
                                     ITool tool1 = null;
 
-                                    string[] toolmessage = toolMessage[i] as string[];
+                                    string[] pathToolMessage = toolMessage[i] as string[];
 
                                     IPathComb pathcomb = pathcombs[i] as IPathComb;
 
@@ -94,7 +94,7 @@ namespace ToolRevise_Addin
                                     foreach (var item in tools)
                                     {
                                         ITool tool = item as ITool;
-                                        if (tool.OutID == Convert.ToInt32(toolmessage[4]))
+                                        if (tool.OutID == Convert.ToInt32(pathToolMessage[4]))
                                         {
                                             tool1 = tool;
 
@@ -106,13 +106,13 @@ namespace ToolRevise_Addin
                                     {
 
                                         //获得下拉列表的格式字符串，用于指定下拉列表中的刀具
-                                        string comboToolName = GetComboToolName(toolmessage);
+                                        string comboToolName = GetComboToolName(pathToolMessage);
                                         //获得刀具
                                         tool1 = GetToolByName(comboToolName);
                                         if (tool1 == null)
                                         {
                                             //没有获得刀具
-                                            switch (toolmessage[0])
+                                            switch (pathToolMessage[0])
                                             {
                                                 case "平底":
                                                     tool1 = GetToolByName("[平底]JD-2.00");
@@ -127,7 +127,7 @@ namespace ToolRevise_Addin
                                         }
 
                                         //安装刀柄
-                                        IHolder holder = GetHolderByName(toolmessage[3]);
+                                        IHolder holder = GetHolderByName(pathToolMessage[3]);
                                         bool result = tool1 != null && tool1.AppendHolder(holder);
                                         if (result)
                                         {
@@ -144,9 +144,9 @@ namespace ToolRevise_Addin
                                         }
                                         if (tool1 != null)
                                         {
-                                            tool1.OutID = Convert.ToInt32(toolmessage[4]);
+                                            tool1.OutID = Convert.ToInt32(pathToolMessage[4]);
                                             
-                                            tool1.OutLength = Convert.ToDouble(toolmessage[2]);
+                                            tool1.OutLength = Convert.ToDouble(pathToolMessage[2]);
                                         }
                                         else
                                         {
@@ -290,7 +290,7 @@ namespace ToolRevise_Addin
         {
             object[] pathcombs = iPathMdl.EnumAllToolPath();
 
-            object[] toolmessage = new object[pathcombs.Length];
+            object[] toolMessage = new object[pathcombs.Length];
 
 
 
@@ -367,7 +367,7 @@ namespace ToolRevise_Addin
                                     strsMessage[3] = strsMessage[3].Remove(strsMessage[3].Length - 1);
                                 }
                             }
-                            toolmessage[i] = strsMessage;
+                            toolMessage[i] = strsMessage;
                         }
 
                         break;
@@ -387,7 +387,7 @@ namespace ToolRevise_Addin
 
 
 
-            return toolmessage;
+            return toolMessage;
 
         }
 
