@@ -126,7 +126,7 @@ namespace ToolRevise_Addin
                                                 "",
                                                 0);
 
-            int cmdIndex3 = cmdGroup.AddCommandItem("CreateNavPageCS", mainItemID1, "Create a NavPage", "Create NavPage", 0, "CreateNavPageCS",
+            int cmdIndex = cmdGroup.AddCommandItem("CreateNavPageCS", mainItemID1, "Create a NavPage", "Create NavPage", 0, "CreateNavPageCS",
                    "", 1, (int)swCommandItemType_e.swToggreenBtn | (int)swCommandItemType_e.swMenuItem,1024);//icon, width, control type
 
             if (ibmp == null)
@@ -140,7 +140,7 @@ namespace ToolRevise_Addin
             newCmdTab = iCmdMgr.AddCommandTab(512, "C#命令Tab");//ToolRevise_AddinComMgr 512是在Add in Tab
 
             IAddinCmdTabBox cmdBox = newCmdTab.AddCommandTabBox();//Add a command tab box to tab
-            var cmdIDs = new int[] { cmdGroup.CommandID(cmdIndex3)};
+            var cmdIDs = new int[] { cmdGroup.CommandID(cmdIndex)};
             var TextDisplayStyles = new int[] { 2 };
             cmdBox.AddCommands(cmdIDs, TextDisplayStyles);
         }
